@@ -404,6 +404,7 @@ namespace UnityEngine
             {
                 behaviours.RemoveAll(b => b.destroyed);
                 MonoBehaviour[] live = behaviours.ToArray();
+                var running = coroutines.ToArray();
                 foreach (MonoBehaviour behaviour in live.Where(b => !b.awoken))
                 {
                     behaviour.awoken = true;
@@ -423,7 +424,7 @@ namespace UnityEngine
                 {
                     Send(behaviour, "Update");
                 }
-                foreach (var coroutine in coroutines.ToArray())
+                foreach (var coroutine in running)
                 {
                     bool waiting = coroutine.routine.Current is CustomYieldInstruction instruction && instruction.keepWaiting;
                     if (coroutine.owner.destroyed || !waiting && !Step(coroutine.routine))
