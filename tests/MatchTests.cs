@@ -54,6 +54,7 @@ public class MatchTests
     [Fact]
     public void OpeningDealsFourPairsShowsEachSubjectsRateAndCountsWhatWasPlayed()
     {
+        UnityEngine.Random.InitState(0);
         MainCard[] cards = Open(out MatchController controller);
         Engine.Wait(1);
 
@@ -61,6 +62,8 @@ public class MatchTests
         int[] questions = cards.Select(card => card.id).Where(id => id < 32).OrderBy(id => id).ToArray();
         Assert.Equal(questions.Select(id => id + 32), cards.Select(card => card.id).Where(id => id >= 32).OrderBy(id => id));
         Assert.All(cards, card => Assert.Equal(card.id.ToString(), card.GetComponent<SpriteRenderer>().sprite.name));
+        // The shuffle mixes the two halves: this deal lays an answer on row 0.
+        Assert.Contains(cards.Take(4), card => card.id >= 32);
         Assert.DoesNotContain(cards, MatchScene.FaceUp);
         Assert.Equal(new[] { "75.00%", "60.00%", "25.00%", "50.00%" }, new[] { controller.b.text, controller.c.text, controller.g.text, controller.h.text });
         for (int s = 0; s < Subjects.Length; s++)

@@ -371,7 +371,7 @@ public class MatchController : MonoBehaviour
         for (int i = 0; i < newArray.Length; i++)
         {
             int tmp = newArray[i];
-            int r = UnityEngine.Random.Range(i, 4);
+            int r = UnityEngine.Random.Range(i, newArray.Length);
             newArray[i] = newArray[r];
             newArray[r] = tmp;
         }
