@@ -5,6 +5,7 @@ using Firebase.Extensions;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -143,15 +144,15 @@ public class MatchController : MonoBehaviour
 
     void performance()
     {
-        string bsd = "";
-        string played = "";
         for (int a = 0; a < 4; a++)
         {
+            string bsd = "";
+            string played = "";
             if (a == 0)
             {
                 string t = "bio";
 
-                FirebaseDatabase.DefaultInstance
+                var wrongRead = FirebaseDatabase.DefaultInstance
 .GetReference("users").Child(FirebaseManager.User.UserId).Child("match_performance").Child(t).Child("wrong")
  .GetValueAsync().ContinueWithOnMainThread(task =>
  {
@@ -166,9 +167,10 @@ public class MatchController : MonoBehaviour
          bsd = snapshot.Value.ToString();
      }
  });
-                FirebaseDatabase.DefaultInstance
+                var playedRead = FirebaseDatabase.DefaultInstance
 .GetReference("users").Child(FirebaseManager.User.UserId).Child("match_performance").Child(t).Child("played")
- .GetValueAsync().ContinueWithOnMainThread(task =>
+ .GetValueAsync();
+                wrongRead.ContinueWith(_ => playedRead).Unwrap().ContinueWithOnMainThread(task =>
  {
      if (task.IsFaulted)
      {
@@ -188,7 +190,7 @@ public class MatchController : MonoBehaviour
             {
                 string t = "chem";
 
-                FirebaseDatabase.DefaultInstance
+                var wrongRead = FirebaseDatabase.DefaultInstance
 .GetReference("users").Child(FirebaseManager.User.UserId).Child("match_performance").Child(t).Child("wrong")
  .GetValueAsync().ContinueWithOnMainThread(task =>
  {
@@ -203,9 +205,10 @@ public class MatchController : MonoBehaviour
          bsd = snapshot.Value.ToString();
      }
  });
-                FirebaseDatabase.DefaultInstance
+                var playedRead = FirebaseDatabase.DefaultInstance
 .GetReference("users").Child(FirebaseManager.User.UserId).Child("match_performance").Child(t).Child("played")
- .GetValueAsync().ContinueWithOnMainThread(task =>
+ .GetValueAsync();
+                wrongRead.ContinueWith(_ => playedRead).Unwrap().ContinueWithOnMainThread(task =>
  {
      if (task.IsFaulted)
      {
@@ -225,7 +228,7 @@ public class MatchController : MonoBehaviour
             {
                 string t = "geo";
 
-                FirebaseDatabase.DefaultInstance
+                var wrongRead = FirebaseDatabase.DefaultInstance
 .GetReference("users").Child(FirebaseManager.User.UserId).Child("match_performance").Child(t).Child("wrong")
  .GetValueAsync().ContinueWithOnMainThread(task =>
  {
@@ -240,9 +243,10 @@ public class MatchController : MonoBehaviour
          bsd = snapshot.Value.ToString();
      }
  });
-                FirebaseDatabase.DefaultInstance
+                var playedRead = FirebaseDatabase.DefaultInstance
 .GetReference("users").Child(FirebaseManager.User.UserId).Child("match_performance").Child(t).Child("played")
- .GetValueAsync().ContinueWithOnMainThread(task =>
+ .GetValueAsync();
+                wrongRead.ContinueWith(_ => playedRead).Unwrap().ContinueWithOnMainThread(task =>
  {
      if (task.IsFaulted)
      {
@@ -262,7 +266,7 @@ public class MatchController : MonoBehaviour
             {
                 string t = "his";
 
-                FirebaseDatabase.DefaultInstance
+                var wrongRead = FirebaseDatabase.DefaultInstance
 .GetReference("users").Child(FirebaseManager.User.UserId).Child("match_performance").Child(t).Child("wrong")
  .GetValueAsync().ContinueWithOnMainThread(task =>
  {
@@ -278,9 +282,10 @@ public class MatchController : MonoBehaviour
          bsd = snapshot.Value.ToString();
      }
  });
-                FirebaseDatabase.DefaultInstance
+                var playedRead = FirebaseDatabase.DefaultInstance
 .GetReference("users").Child(FirebaseManager.User.UserId).Child("match_performance").Child(t).Child("played")
- .GetValueAsync().ContinueWithOnMainThread(task =>
+ .GetValueAsync();
+                wrongRead.ContinueWith(_ => playedRead).Unwrap().ContinueWithOnMainThread(task =>
  {
      if (task.IsFaulted)
      {
