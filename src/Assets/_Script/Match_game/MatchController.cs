@@ -514,6 +514,7 @@ public class MatchController : MonoBehaviour
             {
                 f = "bio";
                  StartCoroutine(addToWrong(j, f));
+                 break;
                  
             }
 
@@ -537,6 +538,7 @@ public class MatchController : MonoBehaviour
             {
                 f = "chem";
                 StartCoroutine(addToWrong(j, f));
+                break;
                 
             }
 
@@ -559,6 +561,7 @@ public class MatchController : MonoBehaviour
             {
                 f = "geo";
                 StartCoroutine(addToWrong(j, f));
+                break;
                
             }
 
@@ -581,6 +584,7 @@ public class MatchController : MonoBehaviour
             {
                 f = "his";
                 StartCoroutine(addToWrong(j, f));
+                break;
                 
             }
 
