@@ -459,13 +459,13 @@ public class MatchController : MonoBehaviour
             yield return new WaitForSeconds(3);
             
 
-            GameObject[] gameobjetcs3;
+            GameObject[] clones;
 
-            gameobjetcs3 = GameObject.FindGameObjectsWithTag("clone");
+            clones = GameObject.FindGameObjectsWithTag("clone");
 
-            foreach (GameObject g3 in gameobjetcs3)
+            foreach (GameObject clone in clones)
             {
-                Destroy(g3);
+                Destroy(clone);
             }
             Destroy(originalCard);
             SceneManager.UnloadSceneAsync(3);
@@ -481,13 +481,13 @@ public class MatchController : MonoBehaviour
         health.addDamage(40f);
 
         Destroy(GameObject.Find("One shot audio"));
-        GameObject[] gameobjetcs3;
+        GameObject[] clones;
 
-        gameobjetcs3 = GameObject.FindGameObjectsWithTag("clone");
+        clones = GameObject.FindGameObjectsWithTag("clone");
 
-        foreach (GameObject g3 in gameobjetcs3)
+        foreach (GameObject clone in clones)
         {
-            Destroy(g3);
+            Destroy(clone);
         }
         Destroy(originalCard);
         SceneManager.UnloadSceneAsync(3);
