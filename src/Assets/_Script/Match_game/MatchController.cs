@@ -570,7 +570,7 @@ public class MatchController : MonoBehaviour
         j = 0;
         for (int i = 0; i < check.Count; i++)
         {
-            if (check[i] >= 24 && check[i] < 32)
+            if (check[i] >= 24 && check[i] < pairNo)
             {
                 j++;
                 print("// add = " + j);
@@ -580,7 +580,7 @@ public class MatchController : MonoBehaviour
         print("// addFF = " + j);
         for (int i = 0; i < check.Count; i++)
         {
-            if (check[i] >= 24 && check[i] < 32)
+            if (check[i] >= 24 && check[i] < pairNo)
             {
                 f = "his";
                 StartCoroutine(addToWrong(j, f));
